@@ -5,20 +5,9 @@ using Scene;
 using SLua;
 using UI.Controller;
 using UI.Model;
-using UI.View;
 using UnityEngine;
-using UnityEngine.UI;
-using LuaInterface;
-using log;
-using zxing;
-using zxing.common;
 using sdk;
 using UI;
-using network;
-using Protocol;
-using LTSdk;
-using zxing.qrcode;
-using login;
 
 [CustomLuaClass]
 public class BattlePVPRecord
@@ -49,21 +38,25 @@ public class BattlePVPRecord
 	List<int> tmpTarget = new List<int>();
 	public int selectTarget(HeroBattleData hero) {
 		int range = 99; //规则1 距离
+		int target = 0;
+		List<HeroBattleData> listTarget = hero.camp == 1 ? _listHeroDataRight : _listHeroDataLeft;
 
-		if (hero.camp == 1) {
-			//找坐标
-			HeroBattleData tarHero;
-			for (int i = 0; i < _listHeroDataRight.Count; i++) {
-				tarHero = _listHeroDataRight[i];
-				if (tarHero.life <= 0)
-					continue;
-				if (_astarMap.getSteps(hero.pos, tarHero.pos) == range && hero.cube.y == tarHero.cube.y) {
-				}
+		//找坐标
+		HeroBattleData tarHero;
+		for (int i = 0; i < listTarget.Count; i++) {
+			tarHero = listTarget[i];
+			if (tarHero.life <= 0)
+				continue;
+			if (_astarMap.getSteps(hero.pos, tarHero.pos) == range && hero.cube.y == tarHero.cube.y) {
+				target = tarHero.pos;
 			}
-			
+			else if (_astarMap.getSteps(hero.pos, tarHero.pos) < range) {
+				range = _astarMap.getSteps(hero.pos, tarHero.pos);
+				target = tarHero.pos;
+			}
 		}
 
-		return 0;
+		return target;
 	}
 
 	//清空HeroBattleData数据

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngineInternal;
 using Scene;
 using SLua;
 using UI.Controller;

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Scene {
+	public class GameSceneManager {
+		public static GameObject sceneCameraObj;
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace UI.Model {
+	public class HeroBattleData {
+		public int camp;
+		public int pos;
+		public Vector2 cube;
+		public float attack;
+		public float life;
+		public float crit;
+		public float cirtParam;
+		public float atkCD;
+		public bool bDead;
+	}
+}
