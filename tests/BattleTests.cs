@@ -28,7 +28,7 @@ public class BattleTests {
 	[Fact]
 	public void LeftHeroTargetsTheNearestRightHeroPreferringItsRow() {
 		record.InitHeroBattleData(1, 14, 10f, 100f, 0f, 0f, 1f);
-		record.InitHeroBattleData(2, 43, 10f, 100f, 0f, 0f, 1f); // 5 steps
+		record.InitHeroBattleData(2, 43, 10f, 100f, 0f, 0f, 1f); // 7 steps
 		record.InitHeroBattleData(2, 40, 10f, 100f, 0f, 0f, 1f); // 4 steps, another row
 		record.InitHeroBattleData(2, 18, 10f, 100f, 0f, 0f, 1f); // 4 steps, the same row
 		record.InitHeroBattleData(2, 51, 10f, 100f, 0f, 0f, 1f); // 4 steps, another row

@@ -1,12 +1,30 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using sdk;
 using UnityEngine;
 using Xunit;
 
-public class ReplayTests {
+public class ReplayTests : IDisposable {
 	BattlePVPRecord record = new BattlePVPRecord();
-	string cache = TestHost.NewDataPath();
+	List<string> folders = new List<string>();
+	string cache;
+
+	public ReplayTests() {
+		cache = NewDataPath();
+	}
+
+	public void Dispose() {
+		foreach (string folder in folders)
+			Directory.Delete(folder, true);
+	}
+
+	string NewDataPath() {
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "pvp-tests-" + Guid.NewGuid().ToString("N"));
+		folders.Add(Application.persistentDataPath);
+		Directory.CreateDirectory(Application.persistentDataPath + "/BattlePVPRecord");
+		return Application.persistentDataPath + "/BattlePVPRecord/";
+	}
 
 	Dictionary<int, List<KeyFrameBase>> Load(string name, string text) {
 		File.WriteAllText(cache + name + ".ini", text);
@@ -65,10 +83,10 @@ public class ReplayTests {
 
 	[Fact]
 	public void DownloadsAndCachesAReplayWithTheRightMD5() {
-		string served = TestHost.NewDataPath();
+		string served = NewDataPath();
 		File.WriteAllText(served + "r1.ini", "[team]\nn=0\n");
 		string md5 = TextUtils.MD5(File.ReadAllBytes(served + "r1.ini"));
-		cache = TestHost.NewDataPath();
+		cache = NewDataPath();
 		using (ReplayServer server = new ReplayServer(served)) {
 			SDKManager.PVPDownloadUrl = server.Url;
 
@@ -80,9 +98,9 @@ public class ReplayTests {
 
 	[Fact]
 	public void DownloadCacheRules() {
-		string served = TestHost.NewDataPath();
+		string served = NewDataPath();
 		File.WriteAllText(served + "new.ini", "new");
-		cache = TestHost.NewDataPath();
+		cache = NewDataPath();
 		using (ReplayServer server = new ReplayServer(served)) {
 			SDKManager.PVPDownloadUrl = server.Url;
 

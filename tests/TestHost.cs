@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -15,11 +13,5 @@ static class TestHost {
 
 	public static T Field<T>(object target, string name) {
 		return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-	}
-
-	public static string NewDataPath() {
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "pvp-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(Application.persistentDataPath + "/BattlePVPRecord");
-		return Application.persistentDataPath + "/BattlePVPRecord/";
 	}
 }
