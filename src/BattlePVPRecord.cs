@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Scene;
 using SLua;
@@ -180,9 +181,9 @@ public class BattlePVPRecord
 			return Vector3.zero;
 		Vector3 tpos = new Vector3();
 		string[] posArr = sPos.Split(',');
-		float.TryParse(posArr[0], out tpos.x);
-		float.TryParse(posArr[1], out tpos.y);
-		float.TryParse(posArr[2], out tpos.z);
+		float.TryParse(posArr[0], NumberStyles.Float, CultureInfo.InvariantCulture, out tpos.x);
+		float.TryParse(posArr[1], NumberStyles.Float, CultureInfo.InvariantCulture, out tpos.y);
+		float.TryParse(posArr[2], NumberStyles.Float, CultureInfo.InvariantCulture, out tpos.z);
 		return tpos;
 	}
 
@@ -332,6 +333,12 @@ public class BattlePVPRecord
 			fs.Close();
 		}
 		catch (Exception) {
+			// Closing flushes again and may throw, but it releases the handle either way.
+			try {
+				fs.Close();
+			}
+			catch (Exception) {
+			}
 			return;
 		}
 

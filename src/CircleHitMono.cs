@@ -160,12 +160,12 @@ public class CircleHitMono : MonoBehaviour {
 	/// position is updated only on frames that are not settling.
 	/// </summary>
 	bool isInShake() {
-		if (GetSpeed() <= limitSpeed && Mathf.Abs(body.centerOfMass.x - lastx) <= limitX && Mathf.Abs(body.centerOfMass.y - lasty) <= limitY) {
+		if (GetSpeed() <= limitSpeed && Mathf.Abs(body.worldCenterOfMass.x - lastx) <= limitX && Mathf.Abs(body.worldCenterOfMass.y - lasty) <= limitY) {
 			return true;
 		}
 
-		lastx = body.centerOfMass.x;
-		lasty = body.centerOfMass.y;
+		lastx = body.worldCenterOfMass.x;
+		lasty = body.worldCenterOfMass.y;
         return false;
 	}
 

@@ -32,6 +32,7 @@ public class MoveManager : Utils.Singleton<MoveManager> {
 	Dictionary<int, MoveTargetData>.Enumerator enumerator;
 	Dictionary<int, MoveTargetData>.Enumerator enumerator2;
 	List<int> _listData = new List<int>();
+	List<MoveTargetData> _listFinish = new List<MoveTargetData>();
 	float deltaTime;
 	int id;
 	MoveTargetData tmpData;
@@ -128,7 +129,8 @@ public class MoveManager : Utils.Singleton<MoveManager> {
 		enumerator = workerDic.GetEnumerator();
 		_listData.Clear();
 		// Finished keys are collected and removed after the loop, because removing from a
-		// Dictionary while enumerating it would invalidate the enumerator.
+		// Dictionary while enumerating it would invalidate the enumerator. onFinish is called only
+		// after that, so it may start or stop moves, even for the same object.
 		for (int i = 0; i < workerDic.Count; i++) {
 			if (enumerator.MoveNext()) {
 				tmpData = enumerator.Current.Value;
@@ -143,13 +145,6 @@ public class MoveManager : Utils.Singleton<MoveManager> {
 						_listData.Add(enumerator.Current.Key);
 						tmpData.tfPlayer.localPosition = tmpData.endPos;
 						tmpData.bStartMove = false;
-
-						if (tmpData.onFinish != null) {
-							tmpData.onFinish(tmpData.tfPlayer.gameObject, tmpData.iParam);
-						}
-						// Clearing the transform lets the pooled cell keep no reference to the
-						// object after it is recycled.
-						tmpData.tfPlayer = null;
 					}
 					else {
 						var dir = (tmpData.endPos - tmpData.tfPlayer.localPosition).normalized;
@@ -160,9 +155,20 @@ public class MoveManager : Utils.Singleton<MoveManager> {
 		}
 
 		if (_listData.Count > 0) {
+			_listFinish.Clear();
 			for (int i = 0; i < _listData.Count; i++) {
-				PoolsMgr.getInstance().RecycleOne(workerDic[_listData[i]]);
+				_listFinish.Add(workerDic[_listData[i]]);
 				workerDic.Remove(_listData[i]);
+			}
+			for (int i = 0; i < _listFinish.Count; i++) {
+				tmpData = _listFinish[i];
+				if (tmpData.tfPlayer != null && tmpData.onFinish != null) {
+					tmpData.onFinish(tmpData.tfPlayer.gameObject, tmpData.iParam);
+				}
+				// Clearing the transform lets the pooled cell keep no reference to the
+				// object after it is recycled.
+				tmpData.tfPlayer = null;
+				PoolsMgr.getInstance().RecycleOne(tmpData);
 			}
 		}
     }

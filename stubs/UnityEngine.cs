@@ -319,6 +319,10 @@ namespace UnityEngine {
 		public PhysicsMaterial2D sharedMaterial;
 		public CollisionDetectionMode2D collisionDetectionMode;
 
+		public Vector2 worldCenterOfMass {
+			get { return new Vector2(position.x + centerOfMass.x, position.y + centerOfMass.y); }
+		}
+
 		public Vector2 velocity {
 			get { return _velocity; }
 			set { _velocity = value; sleeping = false; }

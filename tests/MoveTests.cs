@@ -50,6 +50,19 @@ public class MoveTests {
 		Assert.Empty(finished);
 	}
 
+	[Fact]
+	public void OnFinishMayStopAndStartMoves() {
+		GameObject other = new GameObject("other");
+		MoveManager.getInstance().StartMove(go, new Vector3(1f, 0f, 0f), 2f, (target, iParam) => {
+			MoveManager.getInstance().StopMove(target);
+			MoveManager.getInstance().StartMove(target, new Vector3(2f, 0f, 0f), 2f, null, 0);
+			MoveManager.getInstance().StartMove(other, new Vector3(1f, 0f, 0f), 2f, null, 0);
+		}, 0);
+		TestHost.Frames(60);
+		Assert.Equal(new Vector3(2f, 0f, 0f), go.transform.localPosition);
+		Assert.Equal(new Vector3(1f, 0f, 0f), other.transform.localPosition);
+	}
+
 	class Cell : PoolsCellBase {
 	}
 

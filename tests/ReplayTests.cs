@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using sdk;
 using UnityEngine;
@@ -79,6 +80,13 @@ public class ReplayTests : IDisposable {
 		heroes = Load("second", "[team]\nn2=1\npos2=1\nid2=6\nkeys2=1\n[1_6_0]\nt=7\nk=4\n");
 		Assert.Equal(new[] { 6 }, heroes.Keys);
 		Assert.IsType<RecordDeadData>(heroes[6][0]);
+
+		// a position reads the same under a culture with a decimal comma
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		heroes = Load("culture", "[team]\nn=1\npos=1\nid=7\nkeys=1\n[1_7_0]\nt=8\nk=1\np=1.5,0,0\n");
+		CultureInfo.CurrentCulture = culture;
+		Assert.Equal(new Vector3(1.5f, 0f, 0f), ((RecordDeadEffectData)heroes[7][0]).pos);
 	}
 
 	[Fact]
