@@ -23,10 +23,10 @@ public class DragScollMono : MonoBehaviour {
 	Vector3 curCameraPos = Vector3.zero;
 	Vector3 defaultCameraPos = Vector3.zero;
 	bool bPressed = false;
-	float perssedCameraPosY = 0f;
-	float perssedMousePosY = 0f;
+	float pressedCameraPosY = 0f;
+	float pressedMousePosY = 0f;
 	float touchLowest = 1.5f;
-	float touchHightest = 999f;
+	float touchHighest = 999f;
 
 	float movementTop = 5.8f;
 	float movementBottom = 2.6f;
@@ -122,7 +122,7 @@ public class DragScollMono : MonoBehaviour {
 		//上下都已超过安全区
 		if (tmpPos.y > movementTop || tmpPos.y < movementBottom) {
 			//已经到达触碰位置
-			if (tmpPos.y > touchHightest || tmpPos.y < touchLowest) {
+			if (tmpPos.y > touchHighest || tmpPos.y < touchLowest) {
 				bInertiaMoving = false;
 				return true;
 			}
@@ -152,7 +152,7 @@ public class DragScollMono : MonoBehaviour {
 		if (tmpPos.y > movementTop) {
 			// Bounce time grows with overshoot: 0.3s at the edge up to 0.5s at the hard limit.
 			// Example: default top 5.8, limit 999, y 6.8 gives about 0.3002s.
-			float mt = 0.3f + 0.2f * (tmpPos.y - movementTop) / (touchHightest - movementTop);
+			float mt = 0.3f + 0.2f * (tmpPos.y - movementTop) / (touchHighest - movementTop);
 			cameraTween = tfCamera.DOMoveY(movementTop, mt, false).SetEase(Ease.OutQuart).OnComplete(() => {
 				
 			});
@@ -192,13 +192,13 @@ public class DragScollMono : MonoBehaviour {
 
                 bPressed = true;
                 bInertiaMoving = false;
-                perssedMousePosY = Input.mousePosition.y;
-                perssedCameraPosY = tfCamera.localPosition.y;
+                pressedMousePosY = Input.mousePosition.y;
+                pressedCameraPosY = tfCamera.localPosition.y;
                 for (int i = 0; i < arrayLength; i++) {
                     _arrayStepDis[i] = 0f;
                     _arrayStepTime[i] = 0f;
                 }
-                recordPosY = perssedCameraPosY;
+                recordPosY = pressedCameraPosY;
             }
         }
 		else if (Input.GetMouseButtonUp (0)) {
@@ -221,12 +221,12 @@ public class DragScollMono : MonoBehaviour {
         if (bPressed) {
             // Screen pixels map to world units at 0.005 times sensitivity, and dragging down moves
             // the camera up; example: 200 px down at rate 1 gives +1.0.
-            curCameraPos.y = perssedCameraPosY + 0.005f * fSpeedRate * (perssedMousePosY - Input.mousePosition.y);
+            curCameraPos.y = pressedCameraPosY + 0.005f * fSpeedRate * (pressedMousePosY - Input.mousePosition.y);
             if (curCameraPos.y < touchLowest) {
 				curCameraPos.y = touchLowest;
 			}
-			if(curCameraPos.y >= touchHightest) {
-				curCameraPos.y = touchHightest;
+			if(curCameraPos.y >= touchHighest) {
+				curCameraPos.y = touchHighest;
             }
 
 			// A sliding window keeps the last six per-frame moves; the release speed comes from
@@ -303,13 +303,13 @@ public class DragScollMono : MonoBehaviour {
         bIsForbid = isForbid;
     }
 
-    public void SetTouchHeightLimit(float lowestY, float hightestY) {
+    public void SetTouchHeightLimit(float lowestY, float highestY) {
         touchLowest = lowestY;
-		touchHightest = hightestY;
+		touchHighest = highestY;
 
 		// The soft bounce bounds sit 1.2 inside the hard limits; example: limits 1.5 and 8 give
 		// bounds 2.7 and 6.8.
-		movementTop = hightestY - 1.2f;
+		movementTop = highestY - 1.2f;
 		movementBottom = lowestY + 1.2f;
     }
 
