@@ -68,7 +68,7 @@ public class BattlePVPRecord
 	}
 
 	//创建战场HeroBattleData数据
-	public void InitHeroBattleData(int camp, int pos, float attack, float life, float crit, float cirtParam, float atkCD)
+	public void InitHeroBattleData(int camp, int pos, float attack, float life, float crit, float critParam, float atkCD)
 	{
 		HeroBattleData data = new HeroBattleData();
 		data.camp = camp;
@@ -77,7 +77,7 @@ public class BattlePVPRecord
 		data.attack = attack;
 		data.life = life;
 		data.crit = crit;
-		data.cirtParam = cirtParam;
+		data.critParam = critParam;
 		data.atkCD = atkCD;
 		data.bDead = false;
 

@@ -8,7 +8,7 @@ namespace UI.Model {
 		public float attack;
 		public float life;
 		public float crit;
-		public float cirtParam;
+		public float critParam;
 		public float atkCD;
 		public bool bDead;
 	}
