@@ -104,8 +104,7 @@ public class BattlePVPRecord
 		_dicAllHero.Clear();
 
 		QuanoRia_INIParser ini = new QuanoRia_INIParser();
-		string url = Application.persistentDataPath;
-		ini.Open(String.Format("{0}/BattlePVPRecord/{1}.ini", url, filename));
+		ini.Open(String.Format("{0}/BattlePVPRecord/{1}.ini", Application.persistentDataPath, filename));
 		// The counts n and n2 drive the loops, so each comma list must hold at least n entries or
 		// indexing throws; entries that fail to parse become 0.
 		int n = ini.ReadValue("team", "n", 0);
