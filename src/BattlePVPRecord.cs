@@ -115,11 +115,11 @@ public class BattlePVPRecord
 		string[] posArr = strPos.Split(',');
 		string[] idArr = strID.Split(',');
 		string[] keysArr = strKeys.Split(',');
-		int[] tn = new int[n];
+		int[] tpos = new int[n];
 		int[] tid = new int[n];
 		int[] tkeys = new int[n];
 		for (int i = 0; i < n; i++) {
-			int.TryParse(posArr[i], out tn[i]);
+			int.TryParse(posArr[i], out tpos[i]);
 			int.TryParse(idArr[i], out tid[i]);
 			int.TryParse(keysArr[i], out tkeys[i]);
 		}
@@ -147,11 +147,11 @@ public class BattlePVPRecord
 		string[] posArr2 = strPos2.Split(',');
 		string[] idArr2 = strID2.Split(',');
 		string[] keysArr2 = strKeys2.Split(',');
-		int[] tn2 = new int[n2];
+		int[] tpos2 = new int[n2];
 		int[] tid2 = new int[n2];
 		int[] tkeys2 = new int[n2];
 		for (int i = 0; i < n2; i++) {
-			int.TryParse(posArr2[i], out tn2[i]);
+			int.TryParse(posArr2[i], out tpos2[i]);
 			int.TryParse(idArr2[i], out tid2[i]);
 			int.TryParse(keysArr2[i], out tkeys2[i]);
 		}
