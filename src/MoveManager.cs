@@ -31,7 +31,7 @@ public class MoveManager : Utils.Singleton<MoveManager> {
 	Dictionary<int, MoveTargetData> workerDic = new Dictionary<int, MoveTargetData>();
 	Dictionary<int, MoveTargetData>.Enumerator enumerator;
 	Dictionary<int, MoveTargetData>.Enumerator enumerator2;
-	List<int> _listData = new List<int>();
+	List<int> _listFinishID = new List<int>();
 	List<MoveTargetData> _listFinish = new List<MoveTargetData>();
 	float deltaTime;
 	int id;
@@ -127,7 +127,7 @@ public class MoveManager : Utils.Singleton<MoveManager> {
     void Update() {
 		deltaTime = Time.deltaTime;
 		enumerator = workerDic.GetEnumerator();
-		_listData.Clear();
+		_listFinishID.Clear();
 		// Finished keys are collected and removed after the loop, because removing from a
 		// Dictionary while enumerating it would invalidate the enumerator. onFinish is called only
 		// after that, so it may start or stop moves, even for the same object.
@@ -138,11 +138,11 @@ public class MoveManager : Utils.Singleton<MoveManager> {
 					tmpData.useTime -= deltaTime;
 					//如果物体已经GG则清空
 					if (tmpData.tfPlayer == null) {
-						_listData.Add(enumerator.Current.Key);
+						_listFinishID.Add(enumerator.Current.Key);
 						continue;
 					}
 					else if (tmpData.useTime < 0f) {
-						_listData.Add(enumerator.Current.Key);
+						_listFinishID.Add(enumerator.Current.Key);
 						tmpData.tfPlayer.localPosition = tmpData.endPos;
 						tmpData.bStartMove = false;
 					}
@@ -154,11 +154,11 @@ public class MoveManager : Utils.Singleton<MoveManager> {
 			}
 		}
 
-		if (_listData.Count > 0) {
+		if (_listFinishID.Count > 0) {
 			_listFinish.Clear();
-			for (int i = 0; i < _listData.Count; i++) {
-				_listFinish.Add(workerDic[_listData[i]]);
-				workerDic.Remove(_listData[i]);
+			for (int i = 0; i < _listFinishID.Count; i++) {
+				_listFinish.Add(workerDic[_listFinishID[i]]);
+				workerDic.Remove(_listFinishID[i]);
 			}
 			for (int i = 0; i < _listFinish.Count; i++) {
 				tmpData = _listFinish[i];
