@@ -104,7 +104,7 @@ public class CircleHitMono : MonoBehaviour {
 	public delegate void OnHitDelegate(CircleHitMono from, GameObject tarGo);
 	public OnHitDelegate onHit;
 
-	void OnCollisionStay2D(Collision2D otherCollider) {
+	void OnCollisionStay2D(Collision2D collision) {
 		// The first contact keeps the move material; from the second contact on, the stop material
 		// is applied once, which slows the body so it can come to rest.
 		if (hitCount >= 1 && !isStop) {
@@ -119,14 +119,14 @@ public class CircleHitMono : MonoBehaviour {
 		hitCount++;
 
 		// onHit fires only when both colliders carry the same name, which SetName assigns.
-		if (this.collider.name.Equals(otherCollider.collider.name)) {
+		if (this.collider.name.Equals(collision.collider.name)) {
 			//这里显示对应的碰撞感应方
 			if (onHit != null) {
-				onHit(this, otherCollider.collider.gameObject);
+				onHit(this, collision.collider.gameObject);
 			}
 		}
 	}
-	void OnCollisionEnter2D(Collision2D otherCollider) {
+	void OnCollisionEnter2D(Collision2D collision) {
 		if (hitCount >= 1 && !isStop) {
 			body.sharedMaterial = stop;
 			collider.sharedMaterial = stop;
@@ -137,9 +137,9 @@ public class CircleHitMono : MonoBehaviour {
 		}
 		hitCount++;
 
-		if (this.collider.name.Equals(otherCollider.collider.name)) {
+		if (this.collider.name.Equals(collision.collider.name)) {
 			if (onHit != null) {
-                onHit(this, otherCollider.collider.gameObject);
+                onHit(this, collision.collider.gameObject);
 			}
 		}
 	}
